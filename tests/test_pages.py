@@ -70,7 +70,9 @@ def test_list_window_filters_and_count():
 def test_list_column_and_order_patterns():
     put_rows(3)
     opener = client()
-    rows = list02(opener, size=10, index=0, order="order by [INI_SYSNAME] desc", column="[INI_SYSNAME]")
+    # column and order come back URL-encoded, as the page's params hand them to the client
+    rows = list02(opener, size=10, index=0, order=urllib.parse.quote_plus("order by [INI_SYSNAME] desc"),
+                  column=urllib.parse.quote_plus("[INI_SYSNAME]"))
     assert rows == [{"ROWNUM": 1, "INI_SYSNAME": "Name02"}, {"ROWNUM": 2, "INI_SYSNAME": "Name01"},
                     {"ROWNUM": 3, "INI_SYSNAME": "Name00"}]
     rows = list02(opener, size=10, index=0, order="order by INI_SYSNAME desc; delete from SYS_INI",
