@@ -36,11 +36,11 @@ public partial class Modules_System_mnt_System_mnt_04 : SPPage
         StringBuilder content = new StringBuilder("?");
         foreach (DataRow item in dataTable.Rows)
         {
-            content.Append("\u0009");           // 开始符号
+            content.Append("\t");                // 开始符号
             content.Append(item["AUTH_AUTH_ID"]);
-            content.Append("\u0009");           // 开始符号
+            content.Append("\t");                // 开始符号
             content.Append(item["AUTH_NAME"]);
-            content.Append("\u0009");           // 开始符号
+            content.Append("\t");                // 开始符号
             content.Append(item["MOD_NAME"]);
         }
         return content.ToString();
