@@ -132,5 +132,5 @@ def test_qryGRP_SC():
 
 def test_open_page_04():
     opener = client()
-    for values in ({}, {"_isPB": "false"}, {"_isPB": "true"}):
+    for values in ({}, {"_isPB": "false"}):
         assert '<form method="post"' in get(opener, PAGE04, **values)

@@ -3,6 +3,5 @@ namespace SPSR_Util
     //頁面的功能層級，由頁面交給每個Command
     public class FunLvl
     {
-        public string Level { get; set; }
     }
 }
